@@ -27,7 +27,16 @@ namespace dramenix
     public sealed partial class TalmeLiaAddIn : OutlookAddInBase
     {
         private static List<EmailParseRequest> parseRequestQueue = new List<EmailParseRequest>();
-        
+        private EmailParser emailParser;
+
+        private void ThisAddIn_Startup(object sender, System.EventArgs e)
+        {
+            SetApplicationCulture(Settings.Default.Language);
+            emailParser = new EmailParser(Application, _ParseEmail);
+            new ShortcutListenerForm(this).Show();
+            ((Outlook.ApplicationEvents_11_Event)Application).Quit += new Outlook.ApplicationEvents_11_QuitEventHandler(ThisAddIn_Quit);
+        }
+
         private void ThisAddIn_Quit()
         {
             browserWindow.closeBrowser();
@@ -74,6 +83,7 @@ namespace dramenix
 
         public void Browser_ShowEmailTracking()
         {
+            Browser_Show();
         }
 
         public void Browser_ShowSettings()

@@ -8,6 +8,7 @@ namespace dramenix.Forms
     public partial class ShortcutListenerForm : Form
     {
         private System.ComponentModel.IContainer components;
+        private TalmeLiaAddIn talmeLiaAddIn;
 
         public ShortcutListenerForm(TalmeLiaAddIn _talmeLiaAddIn)
         {

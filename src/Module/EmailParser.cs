@@ -13,7 +13,17 @@ namespace dramenix.Module
         private Microsoft.Office.Interop.Outlook.MAPIFolder inbox;
         private Microsoft.Office.Interop.Outlook.Items items;
         private ParseEmailDelegate parseEmailDelegate { get; set; }
-        
+
+        public EmailParser(Microsoft.Office.Interop.Outlook.Application application, ParseEmailDelegate _parseEmailDelegate)
+        {
+            Application = application;
+            parseEmailDelegate = _parseEmailDelegate;
+            outlookNameSpace = Application.GetNamespace("MAPI");
+            inbox = outlookNameSpace.GetDefaultFolder(OlDefaultFolders.olFolderInbox);
+            items = inbox.Items;
+            items.ItemAdd += new ItemsEvents_ItemAddEventHandler(items_ItemAdd);
+        }
+
 
         /// <summary>
         /// Only mail items produce a request; other item types are ignored.
