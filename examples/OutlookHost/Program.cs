@@ -58,7 +58,8 @@ namespace OutlookHost
                     case "page":
                         string function = rest.Split(' ')[0];
                         string argument = rest.Substring(function.Length).Trim();
-                        WebView.Newest(v => v.HasFunction(function)).CallFunction(function, argument.Length == 0 ? new object[0] : new object[] { argument });
+                        object[] arguments = argument.Length == 0 ? new object[0] : new object[] { argument == "\"\"" ? "" : argument };
+                        WebView.Newest(v => v.HasFunction(function)).CallFunction(function, arguments);
                         break;
                     case "window": WebView.Newest(v => v.HasFunction("ApplicationReady")).OpenNewWindow(rest); break;
                     case "navigate": WebView.Newest(v => true).LoadUrl(rest); break;
@@ -157,6 +158,8 @@ namespace OutlookHost
 
             new Thread(() =>
             {
+                // Commands run on the UI thread in its own context, as Outlook's calls do, not in this thread's (its culture).
+                ExecutionContext.SuppressFlow();
                 string line;
                 while ((line = Console.ReadLine()) != null)
                 {
