@@ -1,7 +1,6 @@
-using System.IO;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using dramenix.Forms;
+using dramenix.Helper;
 using dramenix.Properties;
 using Office = Microsoft.Office.Core;
 
@@ -26,9 +25,9 @@ namespace dramenix
             switch (ribbonID)
             {
                 case "Microsoft.Outlook.Explorer":
-                    return GetResourceText("dramenix.Ribbon.xml");
+                    return LongStrings.ReadResource("dramenix.Ribbon.xml");
                 case "Microsoft.Outlook.Mail.Read":
-                    return GetResourceText("dramenix.Ribbon.xml").Replace("TabMail", "TabReadMessage");
+                    return LongStrings.ReadResource("dramenix.Ribbon.xml").Replace("TabMail", "TabReadMessage");
                 default:
                     return null;
             }
@@ -79,14 +78,6 @@ namespace dramenix
                     return isDe ? "Einstellungen" : "Settings";
                 default:
                     return "Grabber";
-            }
-        }
-
-        private static string GetResourceText(string resourceName)
-        {
-            using (StreamReader resourceReader = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName)))
-            {
-                return resourceReader.ReadToEnd();
             }
         }
     }

@@ -40,7 +40,10 @@ namespace dramenix.Helper
 })(jQuery);";
         }
 
-        private static string ReadResource(string resourceName)
+        /// <summary>
+        /// The text of one of this assembly's embedded resources.
+        /// </summary>
+        internal static string ReadResource(string resourceName)
         {
             using (StreamReader reader = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName)))
             {
