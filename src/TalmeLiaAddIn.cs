@@ -142,7 +142,7 @@ namespace dramenix
                     {
                         mailItem = (control.Context as Outlook.Inspector).CurrentItem as Outlook.MailItem;
                     }
-                    else if (control.Context is Outlook.Explorer) // Same Window
+                    else if (control.Context is Outlook.Explorer && (control.Context as Outlook.Explorer).Selection.Count > 0) // Same Window
                     {
                         mailItem = (control.Context as Outlook.Explorer).Selection[1] as Outlook.MailItem;
                     }
@@ -332,8 +332,11 @@ namespace dramenix
                     
                     Image pictureImage = Image.FromStream(ms, true);
                     pictureImage.Save(mediaItemLocation);
+                    pictureImage.Dispose();
+                    ms.Dispose();
 
                     newContact.AddPicture(mediaItemLocation);
+                    File.Delete(mediaItemLocation);
                 }
                 catch(Exception ex){}
             }

@@ -74,9 +74,8 @@ namespace dramenix.Forms
                 EO.WebBrowser.Runtime.DefaultEngineOptions.CachePath = cachePath;
             }
             EO.WebEngine.BrowserOptions options = new EO.WebEngine.BrowserOptions();
-            // This initializes the EnableWebSecurity flag to
-            // false, which signals it has been explicitly set.
-            options.EnableWebSecurity = false;
+            // The remote page keeps the same-origin policy.
+            options.EnableWebSecurity = true;
             webView.SetOptions(options);
 
             // Code to inject into browser on instanciation
@@ -218,7 +217,7 @@ namespace dramenix.Forms
                 {
                     string mailToStr = e.TargetUrl.Replace("mailto:", "");
                     string mailToReceiver = mailToStr.Contains('?') ? mailToStr.Substring(0, mailToStr.IndexOf('?')) : mailToStr;
-                    string mailToSubject = mailToStr.Contains("subject=") ? System.Uri.UnescapeDataString(mailToStr.Substring(mailToStr.IndexOf("subject=") + "subject=".Length)) : "";
+                    string mailToSubject = mailToStr.Contains("subject=") ? System.Uri.UnescapeDataString(mailToStr.Substring(mailToStr.IndexOf("subject=") + "subject=".Length).Split('&')[0]) : "";
 
                     Microsoft.Office.Interop.Outlook.Application application = new Microsoft.Office.Interop.Outlook.Application();
                     Microsoft.Office.Interop.Outlook._MailItem mailItem = (Microsoft.Office.Interop.Outlook._MailItem)(application.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem));
@@ -387,7 +386,7 @@ namespace dramenix.Forms
         {
             try
             {
-                InjectScript("window.forwardLinkedInToken('" + token + "');");
+                InjectScript("window.forwardLinkedInToken('" + token.Replace("\\", "\\\\").Replace("'", "\\'") + "');");
             }
             catch (Exception) { }
         }
@@ -398,8 +397,8 @@ namespace dramenix.Forms
                 authCode = string.IsNullOrWhiteSpace(authCode) ? "" : authCode;
                 error = string.IsNullOrWhiteSpace(error) ? "" : error;
                 errorDesc = string.IsNullOrWhiteSpace(errorDesc) ? "" : errorDesc;
-                app = string.IsNullOrWhiteSpace(app) ? "" : app;
-                success = string.IsNullOrWhiteSpace(success) ? "" : success;
+                app = string.IsNullOrWhiteSpace(app) ? "" : app.Replace("\\", "\\\\").Replace("'", "\\'");
+                success = string.IsNullOrWhiteSpace(success) ? "" : success.Replace("\\", "\\\\").Replace("'", "\\'");
                 if (!string.IsNullOrWhiteSpace(authCode) || app.Equals("email-suggestions"))
                 {
                     var encodedAuthCode = authCode.Replace("\\", "\\\\").Replace("'", "\\'");
@@ -420,7 +419,7 @@ namespace dramenix.Forms
         {
             try
             {
-                InjectScript("window.outlookDynamicsWindowsResponse('" + authCode + "', '" + "');");
+                InjectScript("window.outlookDynamicsWindowsResponse('" + (authCode ?? "").Replace("\\", "\\\\").Replace("'", "\\'") + "', '" + "');");
             }
             catch (Exception) { }
         }

@@ -68,12 +68,19 @@ namespace dramenix.Forms
                         // Invoke is needed because Close must run on the UI thread, not on this
                         // worker.
                         Thread.Sleep(500);
-                        this.Invoke(new CloseDelegate(this.Close));
+                        try
+                        {
+                            this.Invoke(new CloseDelegate(this.Close));
+                        }
+                        catch (InvalidOperationException)
+                        {
+                            // The user closed the window already, or an earlier redirect did.
+                        }
                     });
                     newThread.Start();
                 }
             }
-            else if (webView.Url != null && System.Text.RegularExpressions.Regex.Match(webView.Url, @"^https\:\/\/(api.stg|api)\.talmelia\.com\/api\/sso\/(microsoft|google)\/callback").Success)
+            else if (webView.Url != null && System.Text.RegularExpressions.Regex.Match(webView.Url, @"^https\:\/\/(api.stg|api)\.talmelia\.com\/api\/sso\/(microsoft|google)\/callback").Success && authenticationCallback != null)
             {
                 // On the SSO callback page the page's plain text is the result handed back.
                 String text = webView.GetText();
@@ -84,7 +91,14 @@ namespace dramenix.Forms
                 var newThread = new Thread(() =>
                 {
                     Thread.Sleep(500);
-                    this.Invoke(new CloseDelegate(this.Close));
+                    try
+                    {
+                        this.Invoke(new CloseDelegate(this.Close));
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // The user closed the window already, or an earlier redirect did.
+                    }
                 });
                 newThread.Start();
             }
@@ -124,7 +138,14 @@ namespace dramenix.Forms
                         var newThread = new Thread(() =>
                         {
                             Thread.Sleep(500);
-                            this.Invoke(new CloseDelegate(this.Close));
+                            try
+                            {
+                                this.Invoke(new CloseDelegate(this.Close));
+                            }
+                            catch (InvalidOperationException)
+                            {
+                                // The user closed the window already, or an earlier redirect did.
+                            }
                         });
                         newThread.Start();
                     }
@@ -152,7 +173,14 @@ namespace dramenix.Forms
                         var newThread = new Thread(() =>
                         {
                             Thread.Sleep(500);
-                            this.Invoke(new CloseDelegate(this.Close));
+                            try
+                            {
+                                this.Invoke(new CloseDelegate(this.Close));
+                            }
+                            catch (InvalidOperationException)
+                            {
+                                // The user closed the window already, or an earlier redirect did.
+                            }
                         });
                         newThread.Start();
                     }

@@ -236,7 +236,7 @@ namespace Microsoft.Office.Interop.Outlook
     public class ContactItem : _ContactItem
     {
         private readonly NameSpace session;
-        private string picture;
+        private byte[] picture;
 
         public ContactItem(NameSpace session) { this.session = session; }
 
@@ -263,7 +263,7 @@ namespace Microsoft.Office.Interop.Outlook
 
         public void AddPicture(string Path)
         {
-            picture = Path;
+            picture = File.ReadAllBytes(Path);
         }
 
         /// <summary>The contact window; the user saves it at once, into the Contacts folder.</summary>
@@ -275,7 +275,7 @@ namespace Microsoft.Office.Interop.Outlook
                 .Where(p => p.Name != "LastModificationTime" && !string.IsNullOrEmpty(p.GetValue(this)?.ToString()))
                 .Select(p => p.Name + "=" + p.GetValue(this));
             Console.WriteLine("Outlook saves a contact: " + string.Join(", ", fields)
-                + (picture == null ? "" : ", picture of " + new FileInfo(picture).Length + " bytes"));
+                + (picture == null ? "" : ", picture of " + picture.Length + " bytes"));
         }
     }
 }

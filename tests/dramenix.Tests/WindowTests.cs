@@ -72,8 +72,8 @@ namespace dramenix.Tests
             int mark = outlook.Mark;
             outlook.Run("page OpenWindowInOutlook https://www.linkedin.com/sales?orig=snaptoken", "header Accept: text/html");
             Assert.False(outlook.Run(() => outlook.Window("LinkedInSearchWrapper").Visible));
-            outlook.Run("header Csrf-Token: ajax:42");
-            outlook.Expect(mark, "window.forwardLinkedInToken('ajax:42');");
+            outlook.Run("header Csrf-Token: ajax:'42");
+            outlook.Expect(mark, "window.forwardLinkedInToken('ajax:\\'42');");
             Assert.Null(outlook.Window("LinkedInSearchWrapper"));
         }
 
@@ -81,8 +81,13 @@ namespace dramenix.Tests
         public void SalesforceLoginHandsBackTheCodeAndCloses()
         {
             int mark = outlook.Mark;
-            outlook.Run("page AuthenticateSalesforce https://login.example/oauth", "navigate https://www.talmelia.com/oauth?code=c%271&app=crm");
-            outlook.Expect(mark, "window.outlookOAuthResponse('c\\'1', null, 'crm', '');");
+            outlook.Run("page AuthenticateSalesforce https://login.example/oauth", "navigate https://www.talmelia.com/oauth?code=c%271&app=c%27rm&success=o%27k");
+            outlook.Expect(mark, "window.outlookOAuthResponse('c\\'1', null, 'c\\'rm', 'o\\'k');");
+            Thread.Sleep(1000);
+            Assert.Null(outlook.Window("BrowserCustom"));
+
+            // The user closes the window before it closes itself.
+            outlook.Run("page AuthenticateSalesforce https://login.example/oauth", "navigate https://www.talmelia.com/oauth?code=c2", "close BrowserCustom");
             Thread.Sleep(1000);
             Assert.Null(outlook.Window("BrowserCustom"));
         }
@@ -113,8 +118,8 @@ namespace dramenix.Tests
         public void DynamicsLoginHandsBackTheCode()
         {
             int mark = outlook.Mark;
-            outlook.Run("page AuthenticateDynamicsWindows https://login.example/dyn", "navigate https://www.talmelia.com/dyn?code=d42");
-            outlook.Expect(mark, "window.outlookDynamicsWindowsResponse('d42', '');");
+            outlook.Run("page AuthenticateDynamicsWindows https://login.example/dyn", "navigate https://www.talmelia.com/dyn?code=d%2742");
+            outlook.Expect(mark, "window.outlookDynamicsWindowsResponse('d\\'42', '');");
         }
 
         [Fact]
