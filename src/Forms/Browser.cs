@@ -386,7 +386,7 @@ namespace dramenix.Forms
         {
             try
             {
-                InjectScript("window.forwardLinkedInToken('" + token.Replace("\\", "\\\\").Replace("'", "\\'") + "');");
+                InjectScript("window.forwardLinkedInToken('" + EscapeJsString(token) + "');");
             }
             catch (Exception) { }
         }
@@ -397,18 +397,18 @@ namespace dramenix.Forms
                 authCode = string.IsNullOrWhiteSpace(authCode) ? "" : authCode;
                 error = string.IsNullOrWhiteSpace(error) ? "" : error;
                 errorDesc = string.IsNullOrWhiteSpace(errorDesc) ? "" : errorDesc;
-                app = string.IsNullOrWhiteSpace(app) ? "" : app.Replace("\\", "\\\\").Replace("'", "\\'");
-                success = string.IsNullOrWhiteSpace(success) ? "" : success.Replace("\\", "\\\\").Replace("'", "\\'");
+                app = string.IsNullOrWhiteSpace(app) ? "" : EscapeJsString(app);
+                success = string.IsNullOrWhiteSpace(success) ? "" : EscapeJsString(success);
                 if (!string.IsNullOrWhiteSpace(authCode) || app.Equals("email-suggestions"))
                 {
-                    var encodedAuthCode = authCode.Replace("\\", "\\\\").Replace("'", "\\'");
+                    var encodedAuthCode = EscapeJsString(authCode);
                     InjectScript("window.outlookOAuthResponse('" + encodedAuthCode + "', null, '" + app + "', '" + success + "');", true);
                 }
                 else if (!string.IsNullOrWhiteSpace(error) || !string.IsNullOrWhiteSpace(errorDesc))
                 {
                     string errorMessage = (!string.IsNullOrWhiteSpace(error) ? error : "") + " " + (!string.IsNullOrWhiteSpace(errorDesc) ? errorDesc : "");
                     errorMessage = errorMessage.Trim();
-                    errorMessage = errorMessage.Replace("\\", "\\\\").Replace("'", "\\'");
+                    errorMessage = EscapeJsString(errorMessage);
                     InjectScript("window.outlookOAuthResponse(null, '" + errorMessage + "', '" + app + "', '" + success + "');", true);
                 }
             }
@@ -419,7 +419,7 @@ namespace dramenix.Forms
         {
             try
             {
-                InjectScript("window.outlookDynamicsWindowsResponse('" + (authCode ?? "").Replace("\\", "\\\\").Replace("'", "\\'") + "', '" + "');");
+                InjectScript("window.outlookDynamicsWindowsResponse('" + EscapeJsString(authCode ?? "") + "', '" + "');");
             }
             catch (Exception) { }
         }
@@ -484,6 +484,10 @@ namespace dramenix.Forms
         private string BoolToJsString(bool boolean)
         {
             return boolean.ToString().ToLower();
+        }
+        private string EscapeJsString(string text)
+        {
+            return text.Replace("\\", "\\\\").Replace("'", "\\'");
         }
         private void Browser_Load(object sender, EventArgs e)
         {
