@@ -32,7 +32,7 @@ namespace dramenix
         private void ThisAddIn_Startup(object sender, System.EventArgs e)
         {
             SetApplicationCulture(Settings.Default.Language);
-            emailParser = new EmailParser(Application, _ParseEmail);
+            emailParser = new EmailParser(Application, ParseEmail);
             new ShortcutListenerForm(this).Show();
             ((Outlook.ApplicationEvents_11_Event)Application).Quit += new Outlook.ApplicationEvents_11_QuitEventHandler(ThisAddIn_Quit);
         }
@@ -43,7 +43,7 @@ namespace dramenix
             browserWindow.Close();
         }
 
-        public void _ParseEmail(EmailParseRequest request)
+        public void ParseEmail(EmailParseRequest request)
         {
             if (browserWindow != null)
             {
@@ -232,10 +232,10 @@ namespace dramenix
             string strMr = isDe? "Herr" : "Mr.";
             string strMs = isDe? "Frau" : "Ms.";
 
-            string strSogehr = "";
+            string strGenderSalutation = "";
             if (isGenderGiven)
             {
-                strSogehr = contact.gender == 0 ? strMr : strMs;
+                strGenderSalutation = contact.gender == 0 ? strMr : strMs;
             }
 
             if (hasTitle && hasSalutation)
@@ -254,7 +254,7 @@ namespace dramenix
             {
                 if (isDe)
                 {
-                    newContact.Title = strSogehr + " " + contact.title;
+                    newContact.Title = strGenderSalutation + " " + contact.title;
                 }
                 else
                 {
@@ -268,7 +268,7 @@ namespace dramenix
             }
             else
             {
-                newContact.Title = strSogehr;
+                newContact.Title = strGenderSalutation;
             }
 
             if (contact.gender == 0)
