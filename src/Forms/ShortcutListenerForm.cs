@@ -16,7 +16,7 @@ namespace dramenix.Forms
             InitializeComponent();
         }
 
-        private void _initializeWrapper()
+        private void InitializeBrowserAndHooks()
         {
             // The observer must exist before SetHooks runs, because Hook calls through the static
             // keyboardHookObserver.
@@ -46,7 +46,7 @@ namespace dramenix.Forms
                 Thread.Sleep(8000);
                 // Invoke runs the setup on the thread that created this form's handle, not on this
                 // worker thread.
-                this.Invoke(new InitializeBrowserDelegate(_initializeWrapper));
+                this.Invoke(new InitializeBrowserDelegate(InitializeBrowserAndHooks));
                 this.Dispose(false);
             }
                 ).Start();
