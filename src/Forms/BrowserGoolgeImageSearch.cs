@@ -69,7 +69,7 @@ namespace dramenix.Forms
         private void CallFromJavascript_TransferImage(object sender, JSExtInvokeArgs e)
         {
             // Get parameter from arguments
-            String srcString = ((object[])e.Arguments)[0] as String;
+            String srcString = e.Arguments[0] as String;
 
             if (!String.IsNullOrWhiteSpace(srcString))
             {
