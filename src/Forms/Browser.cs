@@ -152,7 +152,7 @@ namespace dramenix.Forms
                         }
                     }
                 }
-            }).Start(); ;
+            }).Start();
 
             Load += Browser_Load;
         }
@@ -292,7 +292,7 @@ namespace dramenix.Forms
         }
         private void CallFromJavascript_SetLanguage(object sender, JSExtInvokeArgs e)
         {
-            string language = (e.Arguments as object[])[0] as string;
+            string language = e.Arguments[0] as string;
             language = language.ToLower();
             if (language == "gb")
             {
@@ -308,7 +308,7 @@ namespace dramenix.Forms
         }
         private void CallFromJavascript_GrabIntoOutlook(object sender, JSExtInvokeArgs e)
         {
-            bool returnVal = grabIntoOutlookCallback(HttpClient.jsonSerializer.Deserialize<TalmeLiaContact>((e.Arguments as object[])[0] as string));
+            bool returnVal = grabIntoOutlookCallback(HttpClient.jsonSerializer.Deserialize<TalmeLiaContact>(e.Arguments[0] as string));
             InjectScript("window.GrabIntoOutlookDone && window.GrabIntoOutlookDone(" + returnVal.ToString().ToLower() + ");");
         }
 
@@ -316,20 +316,19 @@ namespace dramenix.Forms
 
         private void CallFromJavascript_GetImageFromGoogle(object sender, JSExtInvokeArgs e)
         {
-            string imageQuery = (e.Arguments as object[])[0] as string;
-            var googleWidth = (new BrowserGoolgeImageSearch(PushImageToBrowserpopup, imageQuery));
-            googleWidth.Show();
+            string imageQuery = e.Arguments[0] as string;
+            new BrowserGoolgeImageSearch(PushImageToBrowserpopup, imageQuery).Show();
         }
         private void CallFromJavascript_OpenLeadsTab(object sender, JSExtInvokeArgs e)
         {
-            string urlToOpen = (e.Arguments as object[])[0] as string;
+            string urlToOpen = e.Arguments[0] as string;
             openedExternalBrowser = new BrowserCustom(urlToOpen);
             openedExternalBrowser.Show();
         }
 
         private void CallFromJavascript_AuthenticateSalesforce(object sender, JSExtInvokeArgs e)
         {
-            string urlToOpen = (e.Arguments as object[])[0] as string;
+            string urlToOpen = e.Arguments[0] as string;
             BrowserCustom.AuthenticationCallback authCallback = new BrowserCustom.AuthenticationCallback(AuthenticateSalesforce);
 
             openedExternalBrowser = new BrowserCustom(urlToOpen, authCallback);
@@ -337,7 +336,7 @@ namespace dramenix.Forms
         }
         private void CallFromJavascript_AuthenticateDynamicsWindows(object sender, JSExtInvokeArgs e)
         {
-            string urlToOpen = (e.Arguments as object[])[0] as string;
+            string urlToOpen = e.Arguments[0] as string;
             BrowserCustom.AuthenticationCallback authCallback = new BrowserCustom.AuthenticationCallback(AuthenticateDynamicsWindows);
 
             openedExternalBrowser = new BrowserCustom(urlToOpen, authCallback);
@@ -347,7 +346,7 @@ namespace dramenix.Forms
         {
             try
             {
-                bool isEnabled = Convert.ToBoolean((e.Arguments as object[])[0] as string);
+                bool isEnabled = Convert.ToBoolean(e.Arguments[0] as string);
                 Properties.Settings.Default.GlobalShortcutActive = isEnabled;
                 Properties.Settings.Default.Save();
             }
@@ -358,11 +357,11 @@ namespace dramenix.Forms
         {
             try
             {
-                string redirectUrl = (e.Arguments as object[])[0] as string;
+                string redirectUrl = e.Arguments[0] as string;
                 if (redirectUrl.Contains("?orig=snaptoken"))
                 {
                     var linkedInSearchWrapper = new LinkedInSearchWrapper(redirectUrl, ForwardLeads);
-                    linkedInSearchWrapper.Size = new System.Drawing.Size(new System.Drawing.Point(1, 1));
+                    linkedInSearchWrapper.Size = new System.Drawing.Size(1, 1);
                     linkedInSearchWrapper.Show();
                     linkedInSearchWrapper.Hide();
                     linkedInSearchWrapper.Visible = false;
@@ -401,8 +400,7 @@ namespace dramenix.Forms
                 success = string.IsNullOrWhiteSpace(success) ? "" : EscapeJsString(success);
                 if (!string.IsNullOrWhiteSpace(authCode) || app.Equals("email-suggestions"))
                 {
-                    var encodedAuthCode = EscapeJsString(authCode);
-                    InjectScript("window.outlookOAuthResponse('" + encodedAuthCode + "', null, '" + app + "', '" + success + "');", true);
+                    InjectScript("window.outlookOAuthResponse('" + EscapeJsString(authCode) + "', null, '" + app + "', '" + success + "');", true);
                 }
                 else if (!string.IsNullOrWhiteSpace(error) || !string.IsNullOrWhiteSpace(errorDesc))
                 {
@@ -419,7 +417,7 @@ namespace dramenix.Forms
         {
             try
             {
-                InjectScript("window.outlookDynamicsWindowsResponse('" + EscapeJsString(authCode ?? "") + "', '" + "');");
+                InjectScript("window.outlookDynamicsWindowsResponse('" + EscapeJsString(authCode ?? "") + "', '');");
             }
             catch (Exception) { }
         }
@@ -503,11 +501,11 @@ namespace dramenix.Forms
                 this.Size = Properties.Settings.Default.BrowserWindowSize;
             }
 
-            this.SizeChanged += Browser_FormClosing;
-            this.Move += Browser_FormClosing;
+            this.SizeChanged += Browser_BoundsChanged;
+            this.Move += Browser_BoundsChanged;
         }
 
-        private void Browser_FormClosing(object sender, EventArgs e)
+        private void Browser_BoundsChanged(object sender, EventArgs e)
         {
             if (this.Location.X > 0 && this.Location.Y > 0)
             {
